@@ -1,0 +1,21 @@
+using System.Collections.Generic;
+
+namespace ACS_Parking.BLL
+{
+    /// <summary>
+    /// The charge rules, table tc_chargerule.
+    /// </summary>
+    public class tc_chargerule
+    {
+        /// <summary>
+        /// The rows matching the caller's where-clause (all rows when it is empty) as models.
+        /// </summary>
+        public List<ACS_Parking.Model.tc_chargerule> GetModelList(string strWhere)
+        {
+            string sql = "select * from tc_chargerule";
+            if (!string.IsNullOrEmpty(strWhere))
+                sql += " where " + strWhere;
+            return DbHelperMySQL.QueryList<ACS_Parking.Model.tc_chargerule>(sql);
+        }
+    }
+}

@@ -1,0 +1,156 @@
+using System;
+using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.Net;
+using System.Net.Sockets;
+using System.IO;
+using System.Text;
+using ACS_Parking.BLL;
+using ACS_Parking.Commons;
+using Rennemex.Parking.TicketBox;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace TicketBox.Tests
+{
+    /// <summary>
+    /// Starts the service as Program does, on a fresh database and a free port, and stops it after
+    /// the test.
+    /// </summary>
+    public class Harness : IDisposable
+    {
+        public const string Key = "123456789012";
+        public ServiceManage Manage;
+
+        public Harness()
+        {
+            DbHelperMySQL.ConnectionString = "Server=127.0.0.1;Port=3306;Database=ticketbox_test;User ID=ticketbox;Password=ticketbox;";
+            foreach (System.Data.DataRow row in DbHelperMySQL.Query("show tables").Tables[0].Rows)
+                DbHelperMySQL.ExecuteSql("truncate table " + row[0]);
+            DbHelperMySQL.ExecuteSql("insert into pb_sysparam (ParamID, IntParam) values (35, 1)");
+            ModelInfo.str_SystemPassword = Key;
+            ModelInfo.GGenLinkLog = true;
+            TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            ModelInfo.DeviceServicePort = ((IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
+        }
+
+        /// <summary>Runs SQL on the test database.</summary>
+        public static void Sql(string sql)
+        {
+            DbHelperMySQL.ExecuteSql(sql);
+        }
+
+        /// <summary>The first value of a query, as text ("" for none).</summary>
+        public static string Value(string sql)
+        {
+            return Convert.ToString(DbHelperMySQL.GetSingle(sql));
+        }
+
+        /// <summary>Starts the program as Main does.</summary>
+        public ServiceManage Start()
+        {
+            Manage = Program.Start();
+            return Manage;
+        }
+
+        /// <summary>Whether something listens on the service port.</summary>
+        public bool Listening()
+        {
+            try
+            {
+                using (TcpClient c = new TcpClient())
+                {
+                    c.Connect(IPAddress.Loopback, ModelInfo.DeviceServicePort);
+                    return true;
+                }
+            }
+            catch (SocketException)
+            {
+                return false;
+            }
+        }
+
+        public void Dispose()
+        {
+            new ServiceManage().StopService();
+        }
+    }
+
+    /// <summary>
+    /// A ticket box: sends lines to the service and collects every line it answers or is sent.
+    /// </summary>
+    public class Box : IDisposable
+    {
+        private readonly TcpClient client = new TcpClient();
+        private readonly StreamWriter writer;
+        private readonly BlockingCollection<string> lines = new BlockingCollection<string>();
+        public readonly List<string> Seen = new List<string>();
+
+        public Box()
+        {
+            client.Connect(IPAddress.Loopback, ModelInfo.DeviceServicePort);
+            NetworkStream stream = client.GetStream();
+            writer = new StreamWriter(stream, new UTF8Encoding(false)) { AutoFlush = true, NewLine = "\n" };
+            StreamReader reader = new StreamReader(stream, Encoding.UTF8);
+            System.Threading.Thread t = new System.Threading.Thread(() =>
+            {
+                try
+                {
+                    string line;
+                    while ((line = reader.ReadLine()) != null)
+                        lines.Add(line);
+                }
+                catch (IOException) { }
+                catch (ObjectDisposedException) { }
+            });
+            t.IsBackground = true;
+            t.Start();
+        }
+
+        /// <summary>Sends a line and returns the next line the box gets.</summary>
+        public string Send(string line)
+        {
+            writer.WriteLine(line);
+            return Next(5000);
+        }
+
+        /// <summary>The next line within the time, or null.</summary>
+        public string Next(int ms)
+        {
+            string line;
+            if (!lines.TryTake(out line, ms))
+                return null;
+            Seen.Add(line);
+            return line;
+        }
+
+        /// <summary>Waits for a line that starts with the text; null when none comes in time.</summary>
+        public string WaitFor(string start, int ms = 5000)
+        {
+            DateTime end = DateTime.Now.AddMilliseconds(ms);
+            foreach (string s in Seen)
+                if (s.StartsWith(start)) return s;
+            while (DateTime.Now < end)
+            {
+                string line = Next((int)Math.Max(1, (end - DateTime.Now).TotalMilliseconds));
+                if (line != null && line.StartsWith(start)) return line;
+            }
+            return null;
+        }
+
+        /// <summary>Collects what arrives in the time.</summary>
+        public List<string> Drain(int ms = 1500)
+        {
+            while (Next(ms) != null) { }
+            return Seen;
+        }
+
+        public void Dispose()
+        {
+            client.Close();
+        }
+    }
+}
