@@ -25,7 +25,7 @@ namespace TicketBox.Tests
 
         public Harness()
         {
-            DbHelperMySQL.ConnectionString = "Server=127.0.0.1;Port=3306;Database=ticketbox_test;User ID=ticketbox;Password=ticketbox;";
+            DbHelperMySQL.ConnectionString = "Server=127.0.0.1;Port=3306;Database=" + (Environment.GetEnvironmentVariable("TICKETBOX_TEST_DB") ?? "ticketbox_test") + ";User ID=ticketbox;Password=ticketbox;";
             foreach (System.Data.DataRow row in DbHelperMySQL.Query("show tables").Tables[0].Rows)
                 DbHelperMySQL.ExecuteSql("truncate table " + row[0]);
             DbHelperMySQL.ExecuteSql("insert into pb_sysparam (ParamID, IntParam) values (35, 1)");
