@@ -69,7 +69,7 @@ namespace TicketBox.Tests
             {
                 Assert.Equal("0", box.Send("RECORD,2,C,0,A1,,0,0,0,0,5,C,0,0,0,0,0,2026-12-13 09:00:00"));
                 Assert.Equal("0", box.Send("RECORD,2,C,0,A1,,0,0,0,0,9,C,0,0,0,0,0,2026-12-13 09:00:01"));
-                Assert.True(Until(() => Log().Contains("没有找到对应报警描述,通道id;1, 报警类型:9")));
+                Assert.True(Until(() => Log().Contains("没有找到对应报警描述,通道id;1, 报警类型:9") && Harness.Value("select count(*) from pb_systemalarm") == "1"));
             }
             Assert.Equal("1", Harness.Value("select count(*) from pb_systemalarm"));
             Assert.Equal("1|001|5|道闸被撞", Harness.Value("select concat_ws('|', ChannelID, StationNo, WarnType, Description) from pb_systemalarm"));

@@ -34,7 +34,10 @@ namespace Util
             {
                 string folder = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Log");
                 Directory.CreateDirectory(folder);
-                File.AppendAllText(Path.Combine(folder, DateTime.Now.ToString("yyyyMMdd") + ".log"), line + Environment.NewLine);
+                // Readers of the log may hold it open while it is written.
+                using (FileStream fs = new FileStream(Path.Combine(folder, DateTime.Now.ToString("yyyyMMdd") + ".log"), FileMode.Append, FileAccess.Write, FileShare.ReadWrite))
+                using (StreamWriter writer = new StreamWriter(fs))
+                    writer.WriteLine(line);
                 Console.WriteLine(line);
             }
         }
