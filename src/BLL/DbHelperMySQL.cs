@@ -29,6 +29,14 @@ namespace ACS_Parking.BLL
         }
 
         /// <summary>
+        /// "select * from" the table, with the caller's where-clause as given when there is one.
+        /// </summary>
+        public static string SelectWhere(string table, string strWhere)
+        {
+            return "select * from " + table + (string.IsNullOrEmpty(strWhere) ? "" : " where " + strWhere);
+        }
+
+        /// <summary>
         /// Runs a query and returns its rows as a DataSet.
         /// </summary>
         public static DataSet Query(string sql, params MySqlParameter[] parameters)

@@ -13,10 +13,7 @@ namespace ACS_Parking.BLL
         /// </summary>
         public DataSet GetList(string strWhere)
         {
-            string sql = "select * from pb_station";
-            if (!string.IsNullOrEmpty(strWhere))
-                sql += " where " + strWhere;
-            return DbHelperMySQL.Query(sql);
+            return DbHelperMySQL.Query(DbHelperMySQL.SelectWhere("pb_station", strWhere));
         }
 
         /// <summary>
@@ -24,10 +21,7 @@ namespace ACS_Parking.BLL
         /// </summary>
         public List<ACS_Parking.Model.pb_station> GetModelList(string strWhere)
         {
-            string sql = "select * from pb_station";
-            if (!string.IsNullOrEmpty(strWhere))
-                sql += " where " + strWhere;
-            return DbHelperMySQL.QueryList<ACS_Parking.Model.pb_station>(sql);
+            return DbHelperMySQL.QueryList<ACS_Parking.Model.pb_station>(DbHelperMySQL.SelectWhere("pb_station", strWhere));
         }
 
         /// <summary>

@@ -14,10 +14,7 @@ namespace ACS_Parking.BLL
         /// </summary>
         public List<ACS_Parking.Model.tc_cartriggerrecords> GetModelList(string strWhere)
         {
-            string sql = "select * from tc_cartriggerrecords";
-            if (!string.IsNullOrEmpty(strWhere))
-                sql += " where " + strWhere;
-            return DbHelperMySQL.QueryList<ACS_Parking.Model.tc_cartriggerrecords>(sql);
+            return DbHelperMySQL.QueryList<ACS_Parking.Model.tc_cartriggerrecords>(DbHelperMySQL.SelectWhere("tc_cartriggerrecords", strWhere));
         }
 
         /// <summary>

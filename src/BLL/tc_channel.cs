@@ -12,10 +12,7 @@ namespace ACS_Parking.BLL
         /// </summary>
         public List<ACS_Parking.Model.tc_channel> GetModelList(string strWhere)
         {
-            string sql = "select * from tc_channel";
-            if (!string.IsNullOrEmpty(strWhere))
-                sql += " where " + strWhere;
-            return DbHelperMySQL.QueryList<ACS_Parking.Model.tc_channel>(sql);
+            return DbHelperMySQL.QueryList<ACS_Parking.Model.tc_channel>(DbHelperMySQL.SelectWhere("tc_channel", strWhere));
         }
 
         /// <summary>

@@ -15,10 +15,7 @@ namespace ACS_Parking.BLL
         /// </summary>
         public List<ACS_Parking.Model.tc_channelcontrol> GetModelList(string strWhere)
         {
-            string sql = "select * from tc_channelcontrol";
-            if (!string.IsNullOrEmpty(strWhere))
-                sql += " where " + strWhere;
-            return DbHelperMySQL.QueryList<ACS_Parking.Model.tc_channelcontrol>(sql);
+            return DbHelperMySQL.QueryList<ACS_Parking.Model.tc_channelcontrol>(DbHelperMySQL.SelectWhere("tc_channelcontrol", strWhere));
         }
 
         /// <summary>

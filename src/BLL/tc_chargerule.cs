@@ -12,10 +12,7 @@ namespace ACS_Parking.BLL
         /// </summary>
         public List<ACS_Parking.Model.tc_chargerule> GetModelList(string strWhere)
         {
-            string sql = "select * from tc_chargerule";
-            if (!string.IsNullOrEmpty(strWhere))
-                sql += " where " + strWhere;
-            return DbHelperMySQL.QueryList<ACS_Parking.Model.tc_chargerule>(sql);
+            return DbHelperMySQL.QueryList<ACS_Parking.Model.tc_chargerule>(DbHelperMySQL.SelectWhere("tc_chargerule", strWhere));
         }
     }
 }

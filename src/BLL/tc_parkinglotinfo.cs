@@ -12,10 +12,7 @@ namespace ACS_Parking.BLL
         /// </summary>
         public List<ACS_Parking.Model.tc_parkinglotinfo> GetModelList(string strWhere)
         {
-            string sql = "select * from tc_parkinglotinfo";
-            if (!string.IsNullOrEmpty(strWhere))
-                sql += " where " + strWhere;
-            return DbHelperMySQL.QueryList<ACS_Parking.Model.tc_parkinglotinfo>(sql);
+            return DbHelperMySQL.QueryList<ACS_Parking.Model.tc_parkinglotinfo>(DbHelperMySQL.SelectWhere("tc_parkinglotinfo", strWhere));
         }
     }
 }

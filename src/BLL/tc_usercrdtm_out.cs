@@ -13,10 +13,7 @@ namespace ACS_Parking.BLL
         /// </summary>
         public List<ACS_Parking.Model.tc_usercrdtm_out> GetModelList(string strWhere)
         {
-            string sql = "select * from tc_usercrdtm_out";
-            if (!string.IsNullOrEmpty(strWhere))
-                sql += " where " + strWhere;
-            return DbHelperMySQL.QueryList<ACS_Parking.Model.tc_usercrdtm_out>(sql);
+            return DbHelperMySQL.QueryList<ACS_Parking.Model.tc_usercrdtm_out>(DbHelperMySQL.SelectWhere("tc_usercrdtm_out", strWhere));
         }
 
         /// <summary>
