@@ -15,7 +15,6 @@ namespace TicketBox.Tests
     {
         private readonly Harness h = new Harness();
         private static readonly string Now = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
-        private static readonly string LogFile = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Log", DateTime.Now.ToString("yyyyMMdd") + ".log");
 
         public EntryTests()
         {
@@ -35,17 +34,6 @@ namespace TicketBox.Tests
         private static void User(string serial, string plate, int days)
         {
             Harness.Sql("insert into tc_userinfo (Serial, CarCode, ChargeRuleID, EndDate) values ('" + serial + "', '" + plate + "', 1, date_add(now(), interval " + days + " day))");
-        }
-
-        private static string LogOf(Action action)
-        {
-            long start = File.Exists(LogFile) ? new FileInfo(LogFile).Length : 0;
-            action();
-            using (FileStream fs = new FileStream(LogFile, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
-            {
-                fs.Seek(start, SeekOrigin.Begin);
-                return new StreamReader(fs).ReadToEnd();
-            }
         }
 
         private static bool Until(string sql, string value)
@@ -68,7 +56,7 @@ namespace TicketBox.Tests
         {
             Harness.Sql("insert into tc_cartriggerrecords (CarCode, CarImage, TriggerState, ChannelID, TriggerDate) values ('粤B12345', 'a.jpg', 1, 1, now())");
             h.Start();
-            string text = LogOf(() =>
+            string text = Harness.LogOf(() =>
             {
                 using (Box box = Box(type, "001", "1,1"))
                 {
@@ -175,7 +163,7 @@ namespace TicketBox.Tests
             h.Start();
             // Registered against the table, but not among the stations read at start.
             Harness.Sql("insert into pb_station (StationNo, ChannelID, ParkingLotID) values ('009', 1, 1)");
-            string text = LogOf(() =>
+            string text = Harness.LogOf(() =>
             {
                 using (Box box = Box("B", "009", "1,1"))
                 {

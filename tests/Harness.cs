@@ -64,6 +64,33 @@ namespace TicketBox.Tests
             return Convert.ToString(DbHelperMySQL.GetSingle(sql));
         }
 
+        /// <summary>The program's log of today.</summary>
+        public static readonly string LogPath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Log", DateTime.Now.ToString("yyyyMMdd") + ".log");
+
+        /// <summary>The length of a file now, 0 when it does not exist yet.</summary>
+        public static long LengthOf(string file)
+        {
+            return File.Exists(file) ? new FileInfo(file).Length : 0;
+        }
+
+        /// <summary>What was written to a file after the offset.</summary>
+        public static string ReadFrom(string file, long start)
+        {
+            using (FileStream fs = new FileStream(file, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
+            {
+                fs.Seek(start, SeekOrigin.Begin);
+                return new StreamReader(fs).ReadToEnd();
+            }
+        }
+
+        /// <summary>What the program logs while the action runs.</summary>
+        public static string LogOf(Action action)
+        {
+            long start = LengthOf(LogPath);
+            action();
+            return ReadFrom(LogPath, start);
+        }
+
         /// <summary>Starts the program as Main does.</summary>
         public ServiceManage Start()
         {

@@ -12,12 +12,11 @@ namespace TicketBox.Tests
     public class RecordTests : IDisposable
     {
         private readonly Harness h = new Harness();
-        private readonly string logFile = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Log", DateTime.Now.ToString("yyyyMMdd") + ".log");
         private readonly long logStart;
 
         public RecordTests()
         {
-            logStart = File.Exists(logFile) ? new FileInfo(logFile).Length : 0;
+            logStart = Harness.LengthOf(Harness.LogPath);
             Harness.Sql("insert into tc_parkinglotinfo (RecordId, ParkingLotName, TotalCw, PrepCw) values (1, 'lot', 100, 50)");
             Harness.Sql("insert into tc_channel (ChannelID, ChannelName, InOrOut, ParkingLotID) values (1, 'in', 0, 1), (2, 'out', 1, 1)");
             Harness.Sql("insert into pb_station (StationNo, ChannelID, ParkingLotID) values ('001', 1, 1), ('002', 2, 1)");
@@ -30,11 +29,7 @@ namespace TicketBox.Tests
 
         private string Log()
         {
-            using (FileStream fs = new FileStream(logFile, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
-            {
-                fs.Seek(logStart, SeekOrigin.Begin);
-                return new StreamReader(fs).ReadToEnd();
-            }
+            return Harness.ReadFrom(Harness.LogPath, logStart);
         }
 
         private static bool Until(Func<bool> done)
@@ -171,7 +166,7 @@ namespace TicketBox.Tests
             Assert.Equal("0", Harness.Value("select count(*) from tc_usercrdtm_out"));
             Assert.Equal("T9|粤B22222|1|2026-12-13 09:00:00", Harness.Value("select concat_ws('|', Serial, CarCode, InOrOut, Crdtm) from tc_usercrdtm"));
             Assert.Equal("5.00|7|0天1小时0分", Harness.Value("select concat_ws('|', Amount, OperatorId, StopTime) from tc_business"));
-            Assert.Equal("51", Harness.Value("select PrepCw from tc_parkinglotinfo"));
+            Assert.True(Until(() => Harness.Value("select PrepCw from tc_parkinglotinfo") == "51"));
         }
 
         [Fact]

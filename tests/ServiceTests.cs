@@ -20,31 +20,14 @@ namespace TicketBox.Tests
             h.Dispose();
         }
 
-        private static string LogOf(Action action)
-        {
-            string file = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Log", DateTime.Now.ToString("yyyyMMdd") + ".log");
-            long start = File.Exists(file) ? new FileInfo(file).Length : 0;
-            action();
-            return ReadFrom(file, start);
-        }
-
-        private static string ReadFrom(string file, long start)
-        {
-            using (FileStream fs = new FileStream(file, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
-            {
-                fs.Seek(start, SeekOrigin.Begin);
-                return new StreamReader(fs).ReadToEnd();
-            }
-        }
-
         [Fact]
         public void StartListensWithTwelveCharacterKeyAndOnlyOnce()
         {
-            string log = LogOf(() => h.Start());
+            string log = Harness.LogOf(() => h.Start());
             Assert.Contains("启动ACS通信服务成功", log);
             Assert.True(h.Listening());
 
-            log = LogOf(() => new ServiceManage().StartService());
+            log = Harness.LogOf(() => new ServiceManage().StartService());
             Assert.Contains("已经开启，不能重复启动", log);
             Assert.True(ModelInfo.GService);
             Assert.True(h.Listening());
@@ -56,7 +39,7 @@ namespace TicketBox.Tests
         public void StartRefusesMissingOrWrongLengthKey(string key, string message)
         {
             ModelInfo.str_SystemPassword = key;
-            string log = LogOf(() => h.Start());
+            string log = Harness.LogOf(() => h.Start());
             Assert.Contains(message, log);
             Assert.False(ModelInfo.GService);
             Assert.False(h.Listening());
@@ -83,7 +66,7 @@ namespace TicketBox.Tests
             Harness.Sql("insert into pb_station (StationNo, ChannelID, ParkingLotID) values ('001', 1, 1)");
             h.Start();
             string linkLog = Path.Combine(Application.StartupPath, "connect.log");
-            long before = File.Exists(linkLog) ? new FileInfo(linkLog).Length : 0;
+            long before = Harness.LengthOf(linkLog);
             using (Box box = new Box())
             {
                 Assert.Equal("OK", box.Send("REG,D,001"));
@@ -93,7 +76,7 @@ namespace TicketBox.Tests
                 Assert.Equal("REFUSED", box.Send("REG,D,999"));
             }
             Thread.Sleep(300);
-            string text = ReadFrom(linkLog, before);
+            string text = Harness.ReadFrom(linkLog, before);
             Assert.Contains("连接建立", text);
             Assert.Contains("设备：001注册成功", text);
             Assert.Contains("D999认证失败", text);
