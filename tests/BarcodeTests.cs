@@ -92,7 +92,9 @@ namespace TicketBox.Tests
             {
                 Assert.Equal("0", box.Send(Barcode("D0002")));
                 Assert.NotNull(box.WaitFor("LED, 请付款 ,15.00元"));
+                box.Seen.RemoveAll(l => l.StartsWith("LED"));
                 Assert.Equal("0", box.Send(Barcode("D0002")));
+                box.WaitFor("LED, 请付款 ,15.00元");
                 box.Drain(1500);
                 Assert.DoesNotContain("OPEN", box.Seen);
             }

@@ -41,6 +41,11 @@ namespace TicketBox.Tests
             return SpinWait.SpinUntil(() => Harness.Value(sql) == value, 5000);
         }
 
+        private static void Logged(long start, string text)
+        {
+            SpinWait.SpinUntil(() => Harness.ReadFrom(Harness.LogPath, start).Contains(text), 5000);
+        }
+
         private static Box Box(string type, string station, string mode)
         {
             Box box = new Box();
@@ -56,6 +61,7 @@ namespace TicketBox.Tests
         {
             Harness.Sql("insert into tc_cartriggerrecords (CarCode, CarImage, TriggerState, ChannelID, TriggerDate) values ('粤B12345', 'a.jpg', 1, 1, now())");
             h.Start();
+            long at = Harness.LengthOf(Harness.LogPath);
             string text = Harness.LogOf(() =>
             {
                 using (Box box = Box(type, "001", "1,1"))
@@ -64,7 +70,7 @@ namespace TicketBox.Tests
                     foreach (string line in new[] { "OPEN", "VOICE,0,OK", "LED,刷卡成功," })
                         Assert.NotNull(box.WaitFor(line));
                     Assert.True(Until("select count(*) from tc_usercrdtm", "1"));
-                    Thread.Sleep(500);
+                    Logged(at, "发送客户端进出事件：serial=A1");
                 }
             });
             string row = "concat_ws('|', Serial, CarCode, date_format(Crdtm, '%Y-%m-%d %H:%i:%s'), ChargeRuleID, ChannelID, ParkingLotID)";
@@ -106,6 +112,8 @@ namespace TicketBox.Tests
             using (Box box = Box("B", "001", "1,1"))
             {
                 Assert.Equal("0", box.Send("CARD,C," + serial + "," + Now));
+                if (led != null)
+                    box.WaitFor(led);
                 List<string> seen = box.Drain(1500);
                 Assert.DoesNotContain("OPEN", seen);
                 if (led == null)
@@ -163,11 +171,13 @@ namespace TicketBox.Tests
             h.Start();
             // Registered against the table, but not among the stations read at start.
             Harness.Sql("insert into pb_station (StationNo, ChannelID, ParkingLotID) values ('009', 1, 1)");
+            long at = Harness.LengthOf(Harness.LogPath);
             string text = Harness.LogOf(() =>
             {
                 using (Box box = Box("B", "009", "1,1"))
                 {
                     Assert.Equal("0", box.Send("CARD,C,A1," + Now));
+                    Logged(at, "未找到票箱记录，StationNo：009");
                     Assert.DoesNotContain("OPEN", box.Drain(1500));
                 }
             });

@@ -137,6 +137,8 @@ namespace TicketBox.Tests
             using (Box box = Exit(online))
             {
                 Assert.Equal("0", box.Send("CARD,C," + serial + "," + Now));
+                if (shown != null)
+                    box.WaitFor(shown);
                 List<string> seen = box.Drain();
                 Assert.Equal(shown == null ? new List<string> { "OK", "OK", "0" } : new List<string> { "OK", "OK", "0", shown },
                     seen.FindAll(l => !l.StartsWith("VOICE")));

@@ -152,11 +152,23 @@ namespace TicketBox.Tests
             t.Start();
         }
 
-        /// <summary>Sends a line and returns the next line the box gets.</summary>
+        /// <summary>
+        /// Sends a line and returns its answer. A worker's OPEN or display line may overtake the
+        /// answer on the wire; the answer is put before such lines in Seen.
+        /// </summary>
         public string Send(string line)
         {
             writer.WriteLine(line);
-            return Next(5000);
+            int at = Seen.Count;
+            string next;
+            while ((next = Next(5000)) != null && (next == "OPEN" || next.StartsWith("LED,") || next.StartsWith("VOICE,")
+                || next.StartsWith("IMAGE,") || next.StartsWith("TEXT,"))) { }
+            if (next != null)
+            {
+                Seen.RemoveAt(Seen.Count - 1);
+                Seen.Insert(at, next);
+            }
+            return next;
         }
 
         /// <summary>The next line within the time, or null.</summary>

@@ -179,8 +179,8 @@ namespace TicketBox.Tests
                 Card(box, "C", "A1");
                 Refused(box, message);
                 Assert.Equal("0", Harness.Value("select count(*) from tc_usercrdtm"));
-                string saved = Harness.Value("select count(*) from tc_cartriggerrecords where StationNo = 'P1' and ChannelID = 5 and InOrOut = 0 and CarCode = '粤A12345' and TriggerState = 1");
-                Assert.Equal(state == 1 ? "1" : "0", saved);
+                string saved = "select count(*) from tc_cartriggerrecords where StationNo = 'P1' and ChannelID = 5 and InOrOut = 0 and CarCode = '粤A12345' and TriggerState = 1";
+                Assert.True(Until(saved, state == 1 ? "1" : "0"));
             }
         }
 

@@ -118,7 +118,7 @@ namespace TicketBox.Tests
             {
                 Assert.Equal("0", box.Send(Manual(19, "0")));
                 Assert.True(Until(() => Log().Contains(sent)), Log());
-                Thread.Sleep(300);
+                Until(() => Log().Contains("《处理上传记录完成》") && (longUser || Log().Contains("进出图片")));
             }
             string log = Log();
             Assert.DoesNotContain(notSent, log);
