@@ -57,11 +57,6 @@ namespace TicketBox.Tests
             return "RECORD,1,T,0," + barcode + ",,0,1,0,0,0,T,1,0,0,0,0," + DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
         }
 
-        private static bool Until(Func<bool> done)
-        {
-            return SpinWait.SpinUntil(done, 5000);
-        }
-
         private static void AssertRefused(Box box, string led)
         {
             Assert.NotNull(box.WaitFor(led));
@@ -77,7 +72,7 @@ namespace TicketBox.Tests
             {
                 Assert.Equal("0", box.Send(Barcode("D0001")));
                 Assert.NotNull(box.WaitFor("OPEN"));
-                Assert.True(Until(() => Harness.Value("select count(*) from tc_business") == "1"));
+                Assert.True(Harness.Until(() => Harness.Value("select count(*) from tc_business") == "1"));
             }
             Assert.Equal("0", Harness.Value("select count(*) from tc_usercrdtm_in"));
             Assert.Equal("D0001|粤B11111|1|2", Harness.Value("select concat_ws('|', Serial, CarCode, InOrOut, ChannelID) from tc_usercrdtm"));
@@ -115,7 +110,7 @@ namespace TicketBox.Tests
             {
                 Assert.Equal("0", box.Send(Barcode(barcode)));
                 Assert.NotNull(box.WaitFor("OPEN"));
-                Assert.True(Until(() => Harness.Value("select count(*) from tc_business") == "2"));
+                Assert.True(Harness.Until(() => Harness.Value("select count(*) from tc_business") == "2"));
             }
             Assert.Equal("0", Harness.Value("select count(*) from tc_usercrdtm_in"));
             Assert.Equal("D0003|粤B33333|1", Harness.Value("select concat_ws('|', Serial, CarCode, InOrOut) from tc_usercrdtm"));

@@ -36,14 +36,9 @@ namespace TicketBox.Tests
             Harness.Sql("insert into tc_userinfo (Serial, CarCode, ChargeRuleID, EndDate) values ('" + serial + "', '" + plate + "', 1, date_add(now(), interval " + days + " day))");
         }
 
-        private static bool Until(string sql, string value)
-        {
-            return SpinWait.SpinUntil(() => Harness.Value(sql) == value, 5000);
-        }
-
         private static void Logged(long start, string text)
         {
-            SpinWait.SpinUntil(() => Harness.ReadFrom(Harness.LogPath, start).Contains(text), 5000);
+            Harness.Until(() => Harness.ReadFrom(Harness.LogPath, start).Contains(text));
         }
 
         private static Box Box(string type, string station, string mode)
@@ -69,7 +64,7 @@ namespace TicketBox.Tests
                     Assert.Equal("0", box.Send("CARD,C,A1," + Now));
                     foreach (string line in new[] { "OPEN", "VOICE,0,OK", "LED,刷卡成功," })
                         Assert.NotNull(box.WaitFor(line));
-                    Assert.True(Until("select count(*) from tc_usercrdtm", "1"));
+                    Assert.True(Harness.Until("select count(*) from tc_usercrdtm", "1"));
                     Logged(at, "发送客户端进出事件：serial=A1");
                 }
             });
@@ -144,7 +139,7 @@ namespace TicketBox.Tests
                     return;
                 }
             }
-            Assert.True(Until("select count(*) from tc_usercrdtm", "1"));
+            Assert.True(Harness.Until("select count(*) from tc_usercrdtm", "1"));
             Assert.Equal("2", Harness.Value("select ChargeRuleID from tc_usercrdtm_in where Serial='A1'"));
         }
 
@@ -157,7 +152,7 @@ namespace TicketBox.Tests
             using (Box box = Box("B", "001", mode))
             {
                 Assert.Equal("0", box.Send(line + Now));
-                Assert.True(Until("select count(*) from tc_usercrdtm", "1"));
+                Assert.True(Harness.Until("select count(*) from tc_usercrdtm", "1"));
                 Assert.DoesNotContain("OPEN", box.Drain(500));
             }
             Assert.Equal(serial + "|" + plate, Harness.Value("select concat_ws('|', Serial, CarCode) from tc_usercrdtm_in"));

@@ -45,11 +45,6 @@ namespace TicketBox.Tests
             Harness.Sql("insert into tc_usercrdtm_in (Serial, CarCode, Crdtm, ChargeRuleID, ChannelID, ParkingLotID) values ('" + serial + "', '粤" + serial + "', '" + crdtm + "', " + rule + ", 9, 1)");
         }
 
-        private static bool Until(string sql, string value)
-        {
-            return SpinWait.SpinUntil(() => Harness.Value(sql) == value, 5000);
-        }
-
         private static Box Exit(string online)
         {
             Box box = new Box();
@@ -80,7 +75,7 @@ namespace TicketBox.Tests
             {
                 Assert.Equal("0", box.Send("CARD,C,A1," + Now));
                 Assert.NotNull(box.WaitFor("OPEN"));
-                Assert.True(Until("select count(*) from tc_business where Serial='A1' and Amount=0 and StopTime='0天2小时0分'", "1"));
+                Assert.True(Harness.Until("select count(*) from tc_business where Serial='A1' and Amount=0 and StopTime='0天2小时0分'", "1"));
                 Assert.Equal("1", Harness.Value("select InOrOut from tc_usercrdtm where Serial='A1'"));
                 Assert.Equal("6", Harness.Value("select PrepCw from tc_parkinglotinfo"));
 
@@ -119,7 +114,7 @@ namespace TicketBox.Tests
             {
                 Assert.Equal("0", box.Send("CARD,C,S1," + Now));
                 Assert.NotNull(box.WaitFor("OPEN"));
-                Assert.True(Until("select count(*) from tc_business where Serial='P2' and Amount=12.5 and OperatorId=7", "1"));
+                Assert.True(Harness.Until("select count(*) from tc_business where Serial='P2' and Amount=12.5 and OperatorId=7", "1"));
                 Assert.Equal("1", Harness.Value("select InOrOut from tc_usercrdtm where Serial='P2'"));
                 Assert.Equal("P1|P1", Harness.Value("select concat((select group_concat(Serial) from tc_usercrdtm_out), '|', (select group_concat(Serial) from tc_usercrdtm_in))"));
             }
@@ -164,14 +159,14 @@ namespace TicketBox.Tests
                 Assert.Equal("0", box.Send("RECORD,1," + reader + ",1,B1,," + consume + ",1,1,0,0," + reader + ",1,0,0,0,0," + Now));
                 if (pending == null)
                 {
-                    Assert.True(Until("select count(*) from tc_business where Serial='B1' and Amount=0", "1"));
+                    Assert.True(Harness.Until("select count(*) from tc_business where Serial='B1' and Amount=0", "1"));
                     Assert.Equal("1", Harness.Value("select InOrOut from tc_usercrdtm where Serial='B1'"));
                     Assert.Equal("0|0", Counts("tc_usercrdtm_in", "tc_usercrdtm_out"));
-                    Assert.True(Until("select PrepCw from tc_parkinglotinfo", "6"));
+                    Assert.True(Harness.Until("select PrepCw from tc_parkinglotinfo", "6"));
                 }
                 else
                 {
-                    Assert.True(Until("select Amount from tc_usercrdtm_out where Serial='B1'", pending));
+                    Assert.True(Harness.Until("select Amount from tc_usercrdtm_out where Serial='B1'", pending));
                     Assert.Equal("1|0", Counts("tc_usercrdtm_in", "tc_business"));
                 }
                 Assert.Equal(0, Opens(box));
@@ -209,7 +204,7 @@ namespace TicketBox.Tests
             {
                 Assert.Equal("0", box.Send("CARD,C,A3," + Now));
                 Assert.NotNull(box.WaitFor("OPEN"));
-                Assert.True(Until("select group_concat(concat(IsPreBusiness, ':', Amount) order by IsPreBusiness) from tc_business", "0:0.00,1:7.50"));
+                Assert.True(Harness.Until("select group_concat(concat(IsPreBusiness, ':', Amount) order by IsPreBusiness) from tc_business", "0:0.00,1:7.50"));
                 Assert.Equal("0|0", Counts("tc_usercrdtm_in", "tc_usercrdtm_out"));
             }
         }

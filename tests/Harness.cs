@@ -64,6 +64,18 @@ namespace TicketBox.Tests
             return Convert.ToString(DbHelperMySQL.GetSingle(sql));
         }
 
+        /// <summary>Waits up to 5 s until the condition holds; whether it did.</summary>
+        public static bool Until(Func<bool> done)
+        {
+            return System.Threading.SpinWait.SpinUntil(done, 5000);
+        }
+
+        /// <summary>Waits up to 5 s until the query gives the value; whether it did.</summary>
+        public static bool Until(string sql, string value)
+        {
+            return Until(() => Value(sql) == value);
+        }
+
         /// <summary>The program's log of today.</summary>
         public static readonly string LogPath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Log", DateTime.Now.ToString("yyyyMMdd") + ".log");
 

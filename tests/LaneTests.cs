@@ -55,11 +55,6 @@ namespace TicketBox.Tests
                 + serial + "', '" + plate + "', now() - interval " + secondsAgo + " second, 1, 1)");
         }
 
-        private static bool Until(string sql, string value)
-        {
-            return SpinWait.SpinUntil(() => Harness.Value(sql) == value, 5000);
-        }
-
         /// <summary>A registered online box (B entry, E exit).</summary>
         private static Box Lane(string type, string station, int checkRepeat = 1)
         {
@@ -78,7 +73,7 @@ namespace TicketBox.Tests
         private static void Opened(Box box, string passCount)
         {
             Assert.NotNull(box.WaitFor("OPEN"));
-            Assert.True(Until(passCount, "1"));
+            Assert.True(Harness.Until(passCount, "1"));
             Thread.Sleep(300);
         }
 
@@ -108,11 +103,11 @@ namespace TicketBox.Tests
 
                 Card(inner, "C", "A1");
                 Opened(inner, "select count(*) from tc_usercrdtm where ChannelID = 3 and InOrOut = 0 and CarCode = '粤A12345'");
-                Assert.True(Until("select concat(ChannelID, ParkingLotID, Serial, CarCode, InOrOut) from tc_auxiliarychannelinoutrecord", "32A1粤A123450"));
+                Assert.True(Harness.Until("select concat(ChannelID, ParkingLotID, Serial, CarCode, InOrOut) from tc_auxiliarychannelinoutrecord", "32A1粤A123450"));
 
                 Card(innerOut, "C", "A1");
                 Opened(innerOut, "select count(*) from tc_usercrdtm where ChannelID = 4 and InOrOut = 1 and CarCode = '粤A12345'");
-                Assert.True(Until("select count(*) from tc_auxiliarychannelinoutrecord", "0"));
+                Assert.True(Harness.Until("select count(*) from tc_auxiliarychannelinoutrecord", "0"));
                 Assert.Equal("1", Harness.Value("select count(*) from tc_usercrdtm_in"));
             }
         }
@@ -180,7 +175,7 @@ namespace TicketBox.Tests
                 Refused(box, message);
                 Assert.Equal("0", Harness.Value("select count(*) from tc_usercrdtm"));
                 string saved = "select count(*) from tc_cartriggerrecords where StationNo = 'P1' and ChannelID = 5 and InOrOut = 0 and CarCode = '粤A12345' and TriggerState = 1";
-                Assert.True(Until(saved, state == 1 ? "1" : "0"));
+                Assert.True(Harness.Until(saved, state == 1 ? "1" : "0"));
             }
         }
 
@@ -263,7 +258,7 @@ namespace TicketBox.Tests
             {
                 Card(box, "R", "A1");
                 Refused(box, message);
-                Assert.True(Until("select TriggerState from tc_cartriggerrecords where StationNo = '" + station + "'", state));
+                Assert.True(Harness.Until("select TriggerState from tc_cartriggerrecords where StationNo = '" + station + "'", state));
             }
         }
     }

@@ -32,11 +32,6 @@ namespace TicketBox.Tests
             return Harness.ReadFrom(Harness.LogPath, logStart);
         }
 
-        private static bool Until(Func<bool> done)
-        {
-            return SpinWait.SpinUntil(done, 5000);
-        }
-
         private static void Read(int channel, string image)
         {
             Harness.Sql("insert into tc_cartriggerrecords (CarCode, CarImage, ChannelID, TriggerDate) values ('粤A12345', '" + image + "', " + channel + ", now())");
@@ -64,7 +59,7 @@ namespace TicketBox.Tests
             {
                 Assert.Equal("0", box.Send("RECORD,2,C,0,A1,,0,0,0,0,5,C,0,0,0,0,0,2026-12-13 09:00:00"));
                 Assert.Equal("0", box.Send("RECORD,2,C,0,A1,,0,0,0,0,9,C,0,0,0,0,0,2026-12-13 09:00:01"));
-                Assert.True(Until(() => Log().Contains("没有找到对应报警描述,通道id;1, 报警类型:9") && Harness.Value("select count(*) from pb_systemalarm") == "1"));
+                Assert.True(Harness.Until(() => Log().Contains("没有找到对应报警描述,通道id;1, 报警类型:9") && Harness.Value("select count(*) from pb_systemalarm") == "1"));
             }
             Assert.Equal("1", Harness.Value("select count(*) from pb_systemalarm"));
             Assert.Equal("1|001|5|道闸被撞", Harness.Value("select concat_ws('|', ChannelID, StationNo, WarnType, Description) from pb_systemalarm"));
@@ -78,7 +73,7 @@ namespace TicketBox.Tests
             using (Box box = Open("B", "001"))
             {
                 Assert.Equal("0", box.Send(Manual(19, "0")));
-                Assert.True(Until(() => Harness.Value("select PrepCw from tc_parkinglotinfo") == "49"));
+                Assert.True(Harness.Until(() => Harness.Value("select PrepCw from tc_parkinglotinfo") == "49"));
             }
             Assert.Equal("1|1|2026-12-13 09:10:00|img/in1.jpg", Harness.Value("select concat_ws('|', ChannelID, GateType, OperatorDate, ImagePath) from tc_opengaterecord"));
             Assert.Equal("粤A12345|img/in1.jpg", Harness.Value("select concat_ws('|', CarCode, CarImage) from tc_usercrdtm_in"));
@@ -95,7 +90,7 @@ namespace TicketBox.Tests
             using (Box box = Open("E", "002"))
             {
                 Assert.Equal("0", box.Send(Manual(19, "1")));
-                Assert.True(Until(() => Harness.Value("select PrepCw from tc_parkinglotinfo") == "51"));
+                Assert.True(Harness.Until(() => Harness.Value("select PrepCw from tc_parkinglotinfo") == "51"));
             }
             Assert.Equal("0", Harness.Value("select count(*) from tc_usercrdtm_in"));
             Assert.Equal("粤A12345|1|g1|img/out1.jpg", Harness.Value("select concat_ws('|', CarCode, InOrOut, GUID, CarImage) from tc_usercrdtm"));
@@ -117,8 +112,8 @@ namespace TicketBox.Tests
             using (Box box = Open("B", "001"))
             {
                 Assert.Equal("0", box.Send(Manual(19, "0")));
-                Assert.True(Until(() => Log().Contains(sent)), Log());
-                Until(() => Log().Contains("《处理上传记录完成》") && (longUser || Log().Contains("进出图片")));
+                Assert.True(Harness.Until(() => Log().Contains(sent)), Log());
+                Harness.Until(() => Log().Contains("《处理上传记录完成》") && (longUser || Log().Contains("进出图片")));
             }
             string log = Log();
             Assert.DoesNotContain(notSent, log);
@@ -141,7 +136,7 @@ namespace TicketBox.Tests
             using (Box box = Open("B", "001"))
             {
                 Assert.Equal("0", box.Send(Manual(inputFunc, "0")));
-                Assert.True(Until(() => Log().Contains("《处理上传记录完成》")));
+                Assert.True(Harness.Until(() => Log().Contains("《处理上传记录完成》")));
             }
             Assert.Equal(gateType == 0 ? "" : gateType.ToString(), Harness.Value("select group_concat(GateType) from tc_opengaterecord"));
             Assert.Equal("0", Harness.Value("select count(*) from tc_usercrdtm"));
@@ -166,7 +161,7 @@ namespace TicketBox.Tests
             Assert.Equal("0", Harness.Value("select count(*) from tc_usercrdtm_out"));
             Assert.Equal("T9|粤B22222|1|2026-12-13 09:00:00", Harness.Value("select concat_ws('|', Serial, CarCode, InOrOut, Crdtm) from tc_usercrdtm"));
             Assert.Equal("5.00|7|0天1小时0分", Harness.Value("select concat_ws('|', Amount, OperatorId, StopTime) from tc_business"));
-            Assert.True(Until(() => Harness.Value("select PrepCw from tc_parkinglotinfo") == "51"));
+            Assert.True(Harness.Until(() => Harness.Value("select PrepCw from tc_parkinglotinfo") == "51"));
         }
 
         [Fact]
@@ -224,7 +219,7 @@ namespace TicketBox.Tests
             {
                 Assert.Equal("0", box.Send("CARD,C,A0001,2026-12-13 08:00:00"));
                 Assert.NotNull(box.WaitFor("OPEN"));
-                Assert.True(Until(() => Log().Contains(sent)));
+                Assert.True(Harness.Until(() => Log().Contains(sent)));
             }
         }
 

@@ -75,7 +75,7 @@ namespace TicketBox.Tests
             {
                 Assert.Equal("REFUSED", box.Send("REG,D,999"));
             }
-            SpinWait.SpinUntil(() => Harness.ReadFrom(linkLog, before).Contains("连接断开"), 5000);
+            Harness.Until(() => Harness.ReadFrom(linkLog, before).Contains("连接断开"));
             string text = Harness.ReadFrom(linkLog, before);
             Assert.Contains("连接建立", text);
             Assert.Contains("设备：001注册成功", text);
