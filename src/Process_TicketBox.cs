@@ -1789,11 +1789,11 @@ namespace Rennemex.Parking.TicketBox
                         ACS_Parking.Model.view_deptuser entitys = null;
                         if (userInfo == null)
                         {
-                            // This looks the plate up in the department view. The next line reads
-                            // entitys, so a plate with no department row throws and ends the
-                            // method with an exception.
+                            // This looks the plate up in the department view; the line is logged
+                            // only when a department row was found.
                             entitys = new ACS_Parking.BLL.view_deptuser().GetModelByCarCode(trigger.CarCode);
-                            Util.LogFile.WriteLogMessage("单位车辆，存在触发记录，单位ID【" + entitys.DeptId + "】，车牌号【" + entitys.CarCode + "】");
+                            if (entitys != null)
+                                Util.LogFile.WriteLogMessage("单位车辆，存在触发记录，单位ID【" + entitys.DeptId + "】，车牌号【" + entitys.CarCode + "】");
                         }
                         if (userInfo != null && userInfo.Serial == processUpLoadSerial.Serial)
                         {

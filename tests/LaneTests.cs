@@ -163,6 +163,7 @@ namespace TicketBox.Tests
         [Theory]
         [InlineData("", 1, "LED,车牌和卡模式  ,未找到车牌识别记录")]
         [InlineData("粤C33333", 1, "LED,车牌和卡模式  ,未找到车牌识别记录")]
+        [InlineData("浙Z99999", 1, "LED,车牌和卡模式  ,未找到车牌识别记录")] // no user, no department
         [InlineData("粤A12345", 0, "LED,  车牌  ,识别失败")]
         public void PlateAndCardLaneRefusesWithoutTheOwnersGoodRead(string plate, int state, string message)
         {
