@@ -33,8 +33,8 @@ namespace Rennemex.Parking.TicketBox
         ACS_Parking.BLL.tc_userinfo bll_user = new ACS_Parking.BLL.tc_userinfo();
         ValidationGateClass GateClass = new ValidationGateClass();
         /// <summary>
-        /// This field is shared between the in and out handlers and is overwritten on every pass.
-        /// Only the out handler sets and reads it under the instance lock.
+        /// This field is overwritten on every exit. Only the out handler uses it, under the
+        /// instance lock; the in handler keeps its own.
         /// </summary>
         public ACS_Parking.Model.tc_usercrdtm_in model_UserCrdtmIn = new ACS_Parking.Model.tc_usercrdtm_in();
         private ACS_Parking.BLL.tc_channelcontrol channelControlBll = new ACS_Parking.BLL.tc_channelcontrol();
@@ -59,8 +59,8 @@ namespace Rennemex.Parking.TicketBox
 
         #region 属性
         /// <summary>
-        /// This is filled by reference in IsAuxiliaryChannelInOrOut during each upload. The later
-        /// parking-full checks read whichever lot the most recent upload left here.
+        /// This is filled by reference in IsAuxiliaryChannelInOrOut during each upload. The in
+        /// handler runs after the lock is released, so its parking-full checks find their own lot.
         /// </summary>
         ACS_Parking.Model.tc_parkinglotinfo parkingLotInfo = null;
         #endregion
@@ -654,6 +654,7 @@ namespace Rennemex.Parking.TicketBox
                 // InOrOutTime must parse as a date. A parse failure ends entry handling in the
                 // catch block before any record is saved.
                 DateTime InOrOutTime = DateTime.Parse(processUpLoadSerial.InOrOutTime);
+                var parkingLotInfo = TableDataCache.AllParkinglotinfoList.Find(b => b.RecordId == processUpLoadSerial.ParkingLotID);
                 // Card type "0" is a long-term user. Only these users get their own charge rule,
                 // the expiry check and the rule handover below.
                 bool isNeedChangeRuleId = processUpLoadSerial.CardType == "0" ? true : false;
@@ -817,7 +818,7 @@ namespace Rennemex.Parking.TicketBox
                         ParkingLotId = Channelinfo.ParkingLotID;
                     }
                     //判断是否存在场内记录
-                    model_UserCrdtmIn = bll_crdtmIn.GetModelBySerial(processUpLoadSerial.Serial);
+                    var model_UserCrdtmIn = bll_crdtmIn.GetModelBySerial(processUpLoadSerial.Serial);
                     // A long-term user whose in-lot record uses a different rule is treated as
                     // non-long-term for the rest of this method. This skips the expiry check and
                     // changes the lane control check.
@@ -941,8 +942,7 @@ namespace Rennemex.Parking.TicketBox
             {
                 LogFile.WriteLogMessage("《处理票箱刷卡出场，StationNo：》..." + processUpLoadSerial.StationNo);
                 // This lock is re-entered on the worker thread. It serialises exits against the
-                // upload handlers and against other exits, because all of them share
-                // model_UserCrdtmIn.
+                // upload handlers and against other exits, because exits share model_UserCrdtmIn.
                 lock (this)
                 {
                     DateTime outtime = DateTime.Now;

@@ -201,7 +201,7 @@ namespace Rennemex.Parking.TicketBox
                         Util.LogFile.WriteLogMessage(Serial + ":" + "场内记录找不到，直接放行");
                     }
                 }
-                else
+                // A card let through to be swallowed goes on as a record like any other.
                 {
                     Thread Thr = new Thread(new ParameterizedThreadStart(DealTicketBoxRecord));
                     Thr.IsBackground = true;

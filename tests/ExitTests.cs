@@ -174,9 +174,9 @@ namespace TicketBox.Tests
         }
 
         [Theory]
-        [InlineData(150, "2", "VOICE,0,Pay|VOICE,1,7元5角|LED, 请付款 ,   7.5元")]
-        [InlineData(10, "0", "")]
-        public void TemporaryCardToSwallowIsKeptWhileMoneyIsDue(int minutesIn, string answer, string shown)
+        [InlineData(150, "2", "VOICE,0,Pay|VOICE,1,7元5角|LED, 请付款 ,   7.5元", "1|0")]
+        [InlineData(10, "0", "", "0|1")] // swallowed: the exit is recorded
+        public void TemporaryCardToSwallowIsKeptWhileMoneyIsDue(int minutesIn, string answer, string shown, string inAndPasses)
         {
             In("L1", Ago(minutesIn), 1);
             h.Start();
@@ -187,7 +187,7 @@ namespace TicketBox.Tests
                 List<string> seen = box.Drain().GetRange(2, box.Seen.Count - 2);
                 Assert.True(seen.Remove(answer));
                 Assert.Equal(shown, string.Join("|", seen));
-                Assert.Equal("1|0", Counts("tc_usercrdtm_in", "tc_usercrdtm"));
+                Assert.True(Harness.Until(() => Counts("tc_usercrdtm_in", "tc_usercrdtm") == inAndPasses));
             }
         }
 

@@ -1,6 +1,7 @@
 using System;
 using System.Threading;
 using ACS_Parking.Commons;
+using MySqlConnector;
 using Xunit;
 
 namespace TicketBox.Tests
@@ -144,6 +145,44 @@ namespace TicketBox.Tests
                 Refused(box, message);
                 Assert.Equal("0", Harness.Value("select count(*) from tc_auxiliarychannelinoutrecord"));
                 Assert.Equal("0", Harness.Value("select count(*) from tc_usercrdtm"));
+            }
+        }
+
+        /// <summary>A write lock on the table, held until disposed: a worker that reads it waits.</summary>
+        private static MySqlConnection Hold(string table)
+        {
+            MySqlConnection c = new MySqlConnection(ACS_Parking.BLL.DbHelperMySQL.ConnectionString + "Pooling=false;");
+            c.Open();
+            new MySqlCommand("lock tables " + table + " write", c).ExecuteNonQuery();
+            return c;
+        }
+
+        [Fact]
+        public void InnerEntryIntoAFullLotDuringAMainExitKeepsItsOwnLotAndTheExitsCar()
+        {
+            // The inner entry's worker waits on the inner rows, the exit's on the payments, so the
+            // exit's upload and lookup fall between the inner entry's start and its checks.
+            Harness.Sql("update tc_parkinglotinfo set PrepCw = 0 where RecordId = 2");
+            InLot("A1", "粤A12345", 3600);
+            InLot("A2", "粤C33333", 3600);
+            h.Start();
+            long at = Harness.LengthOf(Harness.LogPath);
+            Func<string, bool> logged = text => Harness.Until(() => Harness.ReadFrom(Harness.LogPath, at).Contains(text));
+            using (Box inner = Lane("B", "I1"))
+            using (Box exit = Lane("E", "M2"))
+            using (MySqlConnection payments = Hold("tc_chargerecordinfo"))
+            {
+                using (Hold("tc_auxiliarychannelinoutrecord"))
+                {
+                    Card(inner, "C", "A2");
+                    Assert.True(logged("处理上传卡号完成"));
+                    Card(exit, "C", "A1");
+                    Assert.True(logged("卡号：A1,在场内"));
+                }
+                Refused(inner, "LED,车位已满,");
+                payments.Close();
+                Opened(exit, "select count(*) from tc_usercrdtm where InOrOut = 1 and CarCode = '粤A12345'");
+                Assert.Equal("A2", Harness.Value("select group_concat(Serial) from tc_usercrdtm_in"));
             }
         }
 
