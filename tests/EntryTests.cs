@@ -36,11 +36,6 @@ namespace TicketBox.Tests
             Harness.Sql("insert into tc_userinfo (Serial, CarCode, ChargeRuleID, EndDate) values ('" + serial + "', '" + plate + "', 1, date_add(now(), interval " + days + " day))");
         }
 
-        private static void Logged(long start, string text)
-        {
-            Harness.Until(() => Harness.ReadFrom(Harness.LogPath, start).Contains(text));
-        }
-
         private static Box Box(string type, string station, string mode)
         {
             Box box = new Box();
@@ -65,7 +60,7 @@ namespace TicketBox.Tests
                     foreach (string line in new[] { "OPEN", "VOICE,0,OK", "LED,刷卡成功," })
                         Assert.NotNull(box.WaitFor(line));
                     Assert.True(Harness.Until("select count(*) from tc_usercrdtm", "1"));
-                    Logged(at, "发送客户端进出事件：serial=A1");
+                    Harness.Logged(at, "发送客户端进出事件：serial=A1");
                 }
             });
             string row = "concat_ws('|', Serial, CarCode, date_format(Crdtm, '%Y-%m-%d %H:%i:%s'), ChargeRuleID, ChannelID, ParkingLotID)";
@@ -172,7 +167,7 @@ namespace TicketBox.Tests
                 using (Box box = Box("B", "009", "1,1"))
                 {
                     Assert.Equal("0", box.Send("CARD,C,A1," + Now));
-                    Logged(at, "未找到票箱记录，StationNo：009");
+                    Harness.Logged(at, "未找到票箱记录，StationNo：009");
                     Assert.DoesNotContain("OPEN", box.Drain(1500));
                 }
             });

@@ -95,6 +95,12 @@ namespace TicketBox.Tests
             }
         }
 
+        /// <summary>Waits up to 5 s until the log has the text after the offset; whether it did.</summary>
+        public static bool Logged(long start, string text)
+        {
+            return Until(() => ReadFrom(LogPath, start).Contains(text));
+        }
+
         /// <summary>What the program logs while the action runs.</summary>
         public static string LogOf(Action action)
         {

@@ -167,7 +167,6 @@ namespace TicketBox.Tests
             InLot("A2", "粤C33333", 3600);
             h.Start();
             long at = Harness.LengthOf(Harness.LogPath);
-            Func<string, bool> logged = text => Harness.Until(() => Harness.ReadFrom(Harness.LogPath, at).Contains(text));
             using (Box inner = Lane("B", "I1"))
             using (Box exit = Lane("E", "M2"))
             using (MySqlConnection payments = Hold("tc_chargerecordinfo"))
@@ -175,9 +174,9 @@ namespace TicketBox.Tests
                 using (Hold("tc_auxiliarychannelinoutrecord"))
                 {
                     Card(inner, "C", "A2");
-                    Assert.True(logged("处理上传卡号完成"));
+                    Assert.True(Harness.Logged(at, "处理上传卡号完成"));
                     Card(exit, "C", "A1");
-                    Assert.True(logged("卡号：A1,在场内"));
+                    Assert.True(Harness.Logged(at, "卡号：A1,在场内"));
                 }
                 Refused(inner, "LED,车位已满,");
                 payments.Close();
