@@ -6,7 +6,7 @@ using Xunit;
 namespace TicketBox.Tests
 {
     /// <summary>
-    /// Issue 6: leaving with a box ticket or a charge slip read by the exit box's reader T.
+    /// Leaving with a box ticket or a charge slip read by the exit box's reader T.
     /// </summary>
     public class BarcodeTests : IDisposable
     {

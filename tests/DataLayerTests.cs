@@ -6,7 +6,7 @@ using Xunit;
 namespace TicketBox.Tests
 {
     /// <summary>
-    /// Issue 3: the rules of the data layer, through the BLL classes on the test database.
+    /// The rules of the data layer, through the BLL classes on the test database.
     /// </summary>
     public class DataLayerTests : IDisposable
     {

@@ -9,7 +9,7 @@ using M = ACS_Parking.Model;
 namespace TicketBox.Tests
 {
     /// <summary>
-    /// Issue 4: entry by card at the main lot, through the box lines as the program wires them.
+    /// Entry by card at the main lot, through the box lines as the program wires them.
     /// </summary>
     public class EntryTests : IDisposable
     {

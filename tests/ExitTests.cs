@@ -8,7 +8,7 @@ using Xunit;
 namespace TicketBox.Tests
 {
     /// <summary>
-    /// Issue 5: exit by card or record at exit box 002, the fee, the pending payment and the
+    /// Exit by card or record at exit box 002, the fee, the pending payment and the
     /// system card; then the fee rules on the database.
     /// </summary>
     public class ExitTests : IDisposable

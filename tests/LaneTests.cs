@@ -7,7 +7,7 @@ using Xunit;
 namespace TicketBox.Tests
 {
     /// <summary>
-    /// Issue 8: inner lots, plate-and-card lanes and long-range cards.
+    /// Inner lots, plate-and-card lanes and long-range cards.
     /// </summary>
     public class LaneTests : IDisposable
     {

@@ -7,7 +7,7 @@ using Xunit;
 namespace TicketBox.Tests
 {
     /// <summary>
-    /// Issue 7: alarms, the manual box, system cards, remote cards, free-space reports, history.
+    /// Alarms, the manual box, system cards, remote cards, free-space reports, history.
     /// </summary>
     public class RecordTests : IDisposable
     {

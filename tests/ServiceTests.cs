@@ -9,7 +9,7 @@ using Xunit;
 namespace TicketBox.Tests
 {
     /// <summary>
-    /// Issue 2: starting, stopping and registering boxes.
+    /// Starting, stopping and registering boxes.
     /// </summary>
     public class ServiceTests : IDisposable
     {
