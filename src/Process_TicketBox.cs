@@ -155,7 +155,7 @@ namespace Rennemex.Parking.TicketBox
                             break;
                         case "D":
                             UpLoadCardNo.IsIn = bll_channel.Get_InorOutByChannelID(bllStationIn.ChannelID);
-                            LogFile.WriteLogMessage("《根据通道赋值后进出状态，IsIn：》..." + UpLoadCardNo.IsIn.ToString());
+                            LogFile.WriteLogMessage("《根据通道赋值后进出状态，IsIn：》..." + UpLoadCardNo.IsIn);
                             break;
                         default:
                             break;
@@ -427,9 +427,9 @@ namespace Rennemex.Parking.TicketBox
                             processUpLoadSerial.Serial = UpLoadRecord.Serial;
                             processUpLoadSerial.Online = UpLoadRecord.OnLine;
                             processUpLoadSerial.CheckRepeat = UpLoadRecord.CheckRepeat;
-                            // The charge slip serial is copied as a string. The worker later
-                            // replaces Serial with the card looked up from this slip.
-                            processUpLoadSerial.ChargeSerial = UpLoadRecord.ChargeSerial.ToString();
+                            // The charge slip serial is copied. The worker later replaces Serial
+                            // with the card looked up from this slip.
+                            processUpLoadSerial.ChargeSerial = UpLoadRecord.ChargeSerial;
                             processUpLoadSerial.Consume = UpLoadRecord.Consume;
                             processUpLoadSerial.RuleId = UpLoadRecord.ChargeRuleId;
                             // UpLoadMode false means this came from a stored record, so the
@@ -587,7 +587,7 @@ namespace Rennemex.Parking.TicketBox
                                 // The list is already ordered by TriggerDate in the query. It is
                                 // sorted again here so that the first element is the newest
                                 // whatever the storage returns.
-                                var ChannelCarCode = lst.ToList().OrderByDescending(o => o.TriggerDate).ToList()[0];
+                                var ChannelCarCode = lst.OrderByDescending(o => o.TriggerDate).ToList()[0];
                                 // If the car last seen at this lane is still recorded as parked,
                                 // the slip does not belong to it and is rejected as an invalid
                                 // barcode.
@@ -657,7 +657,7 @@ namespace Rennemex.Parking.TicketBox
                 var parkingLotInfo = TableDataCache.AllParkinglotinfoList.Find(b => b.RecordId == processUpLoadSerial.ParkingLotID);
                 // Card type "0" is a long-term user. Only these users get their own charge rule,
                 // the expiry check and the rule handover below.
-                bool isNeedChangeRuleId = processUpLoadSerial.CardType == "0" ? true : false;
+                bool isNeedChangeRuleId = processUpLoadSerial.CardType == "0";
                 ACS_Parking.Model.tc_userinfo UserInfo = null;
                 int ChargeRuleId = processUpLoadSerial.RuleId;
                 // A car with the placeholder plate is stored under a generated identifier built
@@ -785,7 +785,7 @@ namespace Rennemex.Parking.TicketBox
                     // Only this car's triggers are removed by plate. Older triggers on the channel
                     // are cleared next, so a stale read cannot be matched to the next car.
                     if (!string.IsNullOrEmpty(processUpLoadSerial.CarCode))
-                        bll_trigger.Delete_TriggerRecodes(processUpLoadSerial.CarCode.ToString());
+                        bll_trigger.Delete_TriggerRecodes(processUpLoadSerial.CarCode);
 
                     //删除5分钟当前通道以前的触发记录                    
                     LogFile.WriteLogMessage("《删除5分钟当前通道以前的触发记录，StationNo：》..." + processUpLoadSerial.StationNo);
@@ -1013,9 +1013,9 @@ namespace Rennemex.Parking.TicketBox
                             decimal CYAmount = 0;
                             decimal CZAmount = 0;
 
-                            // The cast chooses the holiday-aware fee calculation. All amounts are
-                            // filled by reference, and CZAmount is read below.
-                            ReceivableAmount = ((HolidaysMoney)chargeClass).GetReceivableAmount(model_UserCrdtmIn, outtime,
+                            // The holiday-aware fee calculation fills all amounts by reference, and
+                            // CZAmount is read below.
+                            ReceivableAmount = chargeClass.GetReceivableAmount(model_UserCrdtmIn, outtime,
                              ref FreeAmount, ref DiscountAmount, ref ConsumeAmount, ref AllConsume,
                              ref FreeStopTime, ref FreeInfo, ref SFTime, ref YPAmount, ref CYAmount, ref CZAmount, 0d);
                             // A zero amount due can still come with a positive CZAmount. That
@@ -1056,7 +1056,7 @@ namespace Rennemex.Parking.TicketBox
                                PublicClass.Get_StopTime(outtime, model_UserCrdtmIn.Crdtm), "", 0, 0, 0, processInfo, model_UserCrdtmIn.Serial);
                                 LogFile.WriteLogMessage("《删除当前车牌触发记录，StationNo：》..." + processUpLoadSerial.StationNo);
                                 if (!string.IsNullOrEmpty(processUpLoadSerial.CarCode))
-                                    bll_trigger.Delete_TriggerRecodes(processUpLoadSerial.CarCode.ToString());
+                                    bll_trigger.Delete_TriggerRecodes(processUpLoadSerial.CarCode);
 
                                 LogFile.WriteLogMessage("《删除5分钟当前通道以前的触发记录，StationNo：》..." + processUpLoadSerial.StationNo);
                                 bll_trigger.DeleteByChannelIDAndTime(processUpLoadSerial.ChannelID.ToString());
@@ -1132,7 +1132,7 @@ namespace Rennemex.Parking.TicketBox
                                 Show_CwNumInfo(processUpLoadSerial);
                                 LogFile.WriteLogMessage("《无需缴费，删除当前车牌触发记录，StationNo：》..." + processUpLoadSerial.StationNo);
                                 if (!string.IsNullOrEmpty(processUpLoadSerial.CarCode))
-                                    bll_trigger.Delete_TriggerRecodes(processUpLoadSerial.CarCode.ToString());
+                                    bll_trigger.Delete_TriggerRecodes(processUpLoadSerial.CarCode);
 
                                 LogFile.WriteLogMessage("《无需缴费，删除5分钟当前通道以前的触发记录，StationNo：》..." + processUpLoadSerial.StationNo);
                                 bll_trigger.DeleteByChannelIDAndTime(processUpLoadSerial.ChannelID.ToString());
@@ -1237,14 +1237,13 @@ namespace Rennemex.Parking.TicketBox
             else
             {
                 // The barrier is opened once with no retry, and the return code is not checked.
-                int lRet = comm_util.TOCS_TB_OpenBarrier(char.Parse(StationType), StationNo, 1);
-                bool Result = false;
+                comm_util.TOCS_TB_OpenBarrier(char.Parse(StationType), StationNo, 1);
                 if (IsIn == "1")//出场
                 {
                     // On an exit, the system card settles the most recent pending exit at this
                     // station, such as a car whose payment was pending. The barrier is already
                     // open at this point.
-                    Result = Process_BrushSystemCard(StationType, StationNo, DeviceSysId, ChannelID, "1", UserId, ParkingLotID);
+                    Process_BrushSystemCard(StationType, StationNo, DeviceSysId, ChannelID, "1", UserId, ParkingLotID);
                     ticketBoxLed.Paly_Voice(char.Parse(StationType), StationNo, 0, "GTrip");
                     ticketBoxLed.Set_LedInfo(char.Parse(StationType), StationNo, "  祝您  ", "一路顺风");
 
@@ -1303,7 +1302,7 @@ namespace Rennemex.Parking.TicketBox
                 }
                 // Only the newest pending exit at this station is settled. Older pending rows are
                 // left untouched.
-                outRecordModel = rows.ToList().OrderByDescending(o => o.OutEventTime).ToList()[0];
+                outRecordModel = rows.OrderByDescending(o => o.OutEventTime).ToList()[0];
                 var values = string.Format("卡号：{0},出场时间：{1},收费规则:{2},金额:{3},规则编号:{4},车牌号:{5},收费编号：{6}",
                     outRecordModel.Serial, outRecordModel.OutEventTime, outRecordModel.ChargeRuleID, outRecordModel.Amount, outRecordModel.ChargeRuleID, outRecordModel.CarCode, outRecordModel.ChargeNo);
                 LogFile.WriteLogMessage("刷系统卡出场内容：" + values);
@@ -1383,8 +1382,8 @@ namespace Rennemex.Parking.TicketBox
 
 
                 CarInOutRecords.Save_CarInOrOutRecordByCarCode(ChannelID, ParkingLotID, inRecordModel.CarCode, "",
-                System.Convert.ToDateTime(outRecordModel.OutEventTime), 1, carimage,
-                System.Convert.ToInt32(inRecordModel.ChargeRuleID), (inRecordModel != null) ? inRecordModel.GUID : "", 0, "", "", "", "", inRecordModel.Serial);
+                outRecordModel.OutEventTime, 1, carimage,
+                inRecordModel.ChargeRuleID, (inRecordModel != null) ? inRecordModel.GUID : "", 0, "", "", "", "", inRecordModel.Serial);
 
                 ChargeClassModelEx processInfo = new ChargeClassModelEx();
                 processInfo.DeviceId = DeviceSysId;
@@ -1393,11 +1392,11 @@ namespace Rennemex.Parking.TicketBox
 
                 // The pending amount is recorded against the system card's administrator, and the
                 // stop time is measured up to the pending exit's time.
-                chargeClass.Save_BusinessByCarCode(0, System.Convert.ToDecimal(outRecordModel.Amount), 0, "",
-                System.Convert.ToDateTime(outRecordModel.OutEventTime), inRecordModel.CarCode,
+                chargeClass.Save_BusinessByCarCode(0, outRecordModel.Amount, 0, "",
+                outRecordModel.OutEventTime, inRecordModel.CarCode,
                 UserId, 1, inRecordModel.ChannelID, inRecordModel.ParkingLotID,
                 inRecordModel.Crdtm, inRecordModel.ChargeRuleID,
-                PublicClass.Get_StopTime(System.Convert.ToDateTime(outRecordModel.OutEventTime), inRecordModel.Crdtm), "", 0, 0, 0, processInfo, inRecordModel.Serial);
+                PublicClass.Get_StopTime(outRecordModel.OutEventTime, inRecordModel.Crdtm), "", 0, 0, 0, processInfo, inRecordModel.Serial);
                 LogFile.WriteLogMessage("刷系统卡成功(删除场内记录，添加出场纪录，抓拍图像),卡号：" + inRecordModel.Serial
                     + ",车牌号：" + inRecordModel.CarCode);
                 IsResult = true;
@@ -1623,7 +1622,7 @@ namespace Rennemex.Parking.TicketBox
                 ACS_Parking.Model.pb_sysparam modelS = yanzhengS.GetModel(35);
                 if (modelS.IntParam.Value == 0 && UpLoadInfo.CarCode == "无车牌")
                 {
-                    var parkingLotInfo = TableDataCache.AllParkinglotinfoList.Find(b => b.RecordId == Convert.ToInt32(UpLoadInfo.ParkingLotID));
+                    var parkingLotInfo = TableDataCache.AllParkinglotinfoList.Find(b => b.RecordId == UpLoadInfo.ParkingLotID);
                     if (parkingLotInfo != null)
                         PreCwNum = parkingLotInfo.PrepCw;
                 }
@@ -1966,7 +1965,7 @@ namespace Rennemex.Parking.TicketBox
             {
                 // An empty entry time means the card is in the lot with no time recorded, and it
                 // is refused as a repeat entry.
-                var TimeIn = bll_crdtmIn.GetInTimeBySerial(UpLoadInfo.Serial).ToString();
+                var TimeIn = bll_crdtmIn.GetInTimeBySerial(UpLoadInfo.Serial);
                 if (TimeIn != "")
                 {
                     var InTime = Convert.ToDateTime(TimeIn);
@@ -2260,7 +2259,7 @@ namespace Rennemex.Parking.TicketBox
             bool IsSuccess = true;
             // Only contact cards ("C") and long-range cards ("R") are checked here. Slips and
             // other readers always pass.
-            switch (UpLoadInfo.ReaderType.ToString())
+            switch (UpLoadInfo.ReaderType)
             {
                 case "C":
                     // Card type "-1" comes from a user lookup that found nothing, so the card is
@@ -2422,7 +2421,7 @@ namespace Rennemex.Parking.TicketBox
                     }
                     DateTime openWayTime = DateTime.Now;
                     //记录抬落闸信息
-                    if (gateType != 0)
+                    if (gateType != ACS_Parking.Commons.VideoRecognition.OpenGateType.None)
                     {
                         ACS_Parking.BLL.tc_opengaterecord bll = new ACS_Parking.BLL.tc_opengaterecord();
                         ACS_Parking.Model.tc_opengaterecord model = new ACS_Parking.Model.tc_opengaterecord();
@@ -2577,7 +2576,7 @@ namespace Rennemex.Parking.TicketBox
                     ACS_Parking.BLL.tc_opengaterecord bll = new ACS_Parking.BLL.tc_opengaterecord();
                     // The gate-opening record for this channel gets the trigger image for later
                     // review.
-                    bool Result = bll.EditOpenWayImagePathByChannelID(ChannelID, modelTrigger.CarImage);
+                    bll.EditOpenWayImagePathByChannelID(ChannelID, modelTrigger.CarImage);
                 }
             }
             else
@@ -2625,7 +2624,7 @@ namespace Rennemex.Parking.TicketBox
                 if (!string.IsNullOrEmpty(modelTrigger.CarImage))
                 {
                     ACS_Parking.BLL.tc_opengaterecord bll = new ACS_Parking.BLL.tc_opengaterecord();
-                    bool Result = bll.EditOpenWayImagePathByChannelID(ChannelID, modelTrigger.CarImage);
+                    bll.EditOpenWayImagePathByChannelID(ChannelID, modelTrigger.CarImage);
                 }
             }
             return OperatordId;

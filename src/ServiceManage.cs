@@ -69,13 +69,13 @@ namespace Rennemex.Parking.TicketBox
                 comm_util.SetTBFunction(TicketBox_Service.readcard, TicketBox_Service.record, TicketBox_Service.HistoryRecord);
                 LogFile.WriteLogMessage("注册票箱回调函数成功");
                 //设置本地化参数
-                int iret = comm_util.SetLocalSystem(Convert.ToInt32(ModelInfo.GStationNo), strKey);
+                comm_util.SetLocalSystem(Convert.ToInt32(ModelInfo.GStationNo), strKey);
                 LogFile.WriteLogMessage("通信服务设置本地化参数成功");
 
                 //设置监听的端口号
-                int res1 = comm_util.SetUdpPort(ModelInfo.DeviceServicePort);
+                comm_util.SetUdpPort(ModelInfo.DeviceServicePort);
                 // UDP and TCP listen on the same port; neither return code is checked.
-                int res2 = comm_util.SetTcpPort(ModelInfo.DeviceServicePort);
+                comm_util.SetTcpPort(ModelInfo.DeviceServicePort);
                 //根据配置的端口号开始监听设备连接请求
                 if (comm_util.StartComm() != 0) return;
                 ModelInfo.GService = true;
@@ -138,7 +138,7 @@ namespace Rennemex.Parking.TicketBox
         {
             // Single quotes are doubled before the number goes into the filter text, so O'1
             // becomes O''1; a null station is searched for as an empty string.
-            string s = string.Format("stationNo='{0}'", (Station ?? string.Empty).Replace("'", "''")); ;
+            string s = string.Format("stationNo='{0}'", (Station ?? string.Empty).Replace("'", "''"));
             pb_station bll = new pb_station();
             DataSet ds = bll.GetList(s);
 

@@ -144,16 +144,16 @@ namespace Rennemex.Parking.TicketBox
                 tb_upload.EventDt = EventDt;
                 switch (tb_upload.StationType)
                 {
-                    case 'B': //出口
+                    case 'B': //入口
                         tb_upload.IsIn = "0";
                         break;
-                    case 'E'://入口
+                    case 'E'://出口
                         tb_upload.IsIn = "1";
                         break;
                     case 'D'://票箱
                         //查询当前票箱模式
                         StringBuilder strDeviceMode =new StringBuilder();
-                        int ret_Result = comm_util.TOCS_TB_GetDeviceMode(tb_upload.StationType, tb_upload.StationNo,strDeviceMode);
+                        comm_util.TOCS_TB_GetDeviceMode(tb_upload.StationType, tb_upload.StationNo,strDeviceMode);
                         if (strDeviceMode.ToString() == "I")
                         {
                             tb_upload.IsIn = "0";
