@@ -124,7 +124,7 @@ namespace Rennemex.Parking.TicketBox
                 // the lock is released, so it is not covered by this lock.
                 lock (this)
                 {
-                    ACS_Parking.Model.pb_station bllStationIn = null;
+                    ACS_Parking.Model.pb_station stationInfo = null;
 
                     // Only the first station with a matching number is used. If no station
                     // matches, the upload is dropped after a log line.
@@ -134,7 +134,7 @@ namespace Rennemex.Parking.TicketBox
                         LogFile.WriteLogMessage("未找到票箱记录，StationNo：" + UpLoadCardNo.StationNo);
                         return;
                     }
-                    bllStationIn = liststation[0];
+                    stationInfo = liststation[0];
                     // This only stops an upload whose card type prints as an empty string. A card
                     // type that is not empty but unrecognised goes on to the checks below.
                     if (UpLoadCardNo.CardType.ToString() == "")
@@ -154,7 +154,7 @@ namespace Rennemex.Parking.TicketBox
                             UpLoadCardNo.IsIn = "1";
                             break;
                         case "D":
-                            UpLoadCardNo.IsIn = bll_channel.Get_InorOutByChannelID(bllStationIn.ChannelID);
+                            UpLoadCardNo.IsIn = bll_channel.Get_InorOutByChannelID(stationInfo.ChannelID);
                             LogFile.WriteLogMessage("《根据通道赋值后进出状态，IsIn：》..." + UpLoadCardNo.IsIn);
                             break;
                         default:
@@ -211,7 +211,7 @@ namespace Rennemex.Parking.TicketBox
                     }
                     // The trigger mode is looked up per channel and per card property. Mode 1
                     // means the lane is plate-recognition only, so the swipe is ignored.
-                    int TriggerMode = bll_channel.Get_TriggerMode(bllStationIn.ChannelID.ToString(), Property.ToString());
+                    int TriggerMode = bll_channel.Get_TriggerMode(stationInfo.ChannelID.ToString(), Property.ToString());
 
                     if (TriggerMode == 1)
                     {
@@ -223,7 +223,7 @@ namespace Rennemex.Parking.TicketBox
                     string ChannelMode = "0";
                     // ChannelMode "1" marks an auxiliary (inner) channel and "0" a main channel.
                     // Everything downstream branches on this string rather than on a bool.
-                    ChannelMode = GateClass.IsAuxiliaryChannelInOrOut(bllStationIn.ParkingLotID, TableDataCache.AllParkinglotinfoList, ref parkingLotInfo) ? "1" : "0";
+                    ChannelMode = GateClass.IsAuxiliaryChannelInOrOut(stationInfo.ParkingLotID, TableDataCache.AllParkinglotinfoList, ref parkingLotInfo) ? "1" : "0";
 
                     //long user直接显示车牌号
                     if (ChannelMode == "0" && UpLoadCardNo.IsIn == "0" && !string.IsNullOrEmpty(CarCode))
@@ -231,7 +231,7 @@ namespace Rennemex.Parking.TicketBox
                         LogFile.WriteLogMessage("《显示车牌号条屏，StationNo：》..." + UpLoadCardNo.StationNo);
                         OutUserinfo outUserinfo = new OutUserinfo();
                         outUserinfo.NewCarCode = CarCode;
-                        outUserinfo.ChannelID = bllStationIn.ChannelID;
+                        outUserinfo.ChannelID = stationInfo.ChannelID;
                         outUserinfo.InOrOut = int.Parse(UpLoadCardNo.IsIn);
                         outUserinfo.LedShowMoney();
                     }
@@ -255,7 +255,7 @@ namespace Rennemex.Parking.TicketBox
                                 else
                                 {
                                     Process_OnlineSystemCard(UpLoadCardNo.StationType.ToString(), UpLoadCardNo.StationNo,
-                                        bllStationIn.RecordID, bllStationIn.ChannelID, UpLoadCardNo.IsIn, UpLoadCardNo.Serial, bllStationIn.ParkingLotID);
+                                        stationInfo.RecordID, stationInfo.ChannelID, UpLoadCardNo.IsIn, UpLoadCardNo.Serial, stationInfo.ParkingLotID);
 
                                 }
                             }
@@ -274,8 +274,8 @@ namespace Rennemex.Parking.TicketBox
                             UpLoadSerial.StationType = UpLoadCardNo.StationType.ToString();
                             UpLoadSerial.StationNo = UpLoadCardNo.StationNo;
                             UpLoadSerial.Isin = UpLoadCardNo.IsIn;
-                            UpLoadSerial.DeviceSysId = bllStationIn.RecordID;
-                            UpLoadSerial.ChannelID = bllStationIn.ChannelID;
+                            UpLoadSerial.DeviceSysId = stationInfo.RecordID;
+                            UpLoadSerial.ChannelID = stationInfo.ChannelID;
                             UpLoadSerial.InOrOutTime = UpLoadCardNo.EventDt;
                             UpLoadSerial.CardType = Property.ToString();
                             UpLoadSerial.ReaderType = UpLoadCardNo.CardType.ToString();
@@ -290,12 +290,12 @@ namespace Rennemex.Parking.TicketBox
                             UpLoadSerial.CarCode = CarCode;
                             UpLoadSerial.ChannelMode = ChannelMode;
                             UpLoadSerial.RuleId = ChargeRuleId;
-                            UpLoadSerial.ParkingLotID = bllStationIn.ParkingLotID;
+                            UpLoadSerial.ParkingLotID = stationInfo.ParkingLotID;
                             UpLoadSerial.CardAwayType = bll_user.Get_CardType(UpLoadCardNo.Serial);
                             // The newest trigger record on this channel supplies the car image. It
                             // supplies the plate only when the user has no registered plate, so a
                             // registered plate is never replaced.
-                            ACS_Parking.Model.tc_cartriggerrecords model_CarTrigger = bll_trigger.GetModelByChannelID(bllStationIn.ChannelID, 0);
+                            ACS_Parking.Model.tc_cartriggerrecords model_CarTrigger = bll_trigger.GetModelByChannelID(stationInfo.ChannelID, 0);
                             if (model_CarTrigger != null)
                             {
 
@@ -348,7 +348,7 @@ namespace Rennemex.Parking.TicketBox
                 // work is also pushed to a worker thread, or handled inline for alarms.
                 lock (this)
                 {
-                    ACS_Parking.Model.pb_station bllStationIn = null;
+                    ACS_Parking.Model.pb_station stationInfo = null;
 
                     var liststation = TableDataCache.AllStationInfoList.FindAll(o => o.StationNo == UpLoadRecord.StationNo);
                     if (liststation == null || liststation.Count == 0)
@@ -357,7 +357,7 @@ namespace Rennemex.Parking.TicketBox
                         return;
                     }
 
-                    bllStationIn = liststation[0];
+                    stationInfo = liststation[0];
                     // This blocks only an empty card type, the same way as the card-number path.
                     if (UpLoadRecord.CardType.ToString() == "")
                     {
@@ -398,11 +398,11 @@ namespace Rennemex.Parking.TicketBox
                             UpLoadRecord.CarCode = "";
                     }
 
-                    UpLoadRecord.DeviceSysId = bllStationIn.RecordID;
-                    UpLoadRecord.ChannelID = bllStationIn.ChannelID;
+                    UpLoadRecord.DeviceSysId = stationInfo.RecordID;
+                    UpLoadRecord.ChannelID = stationInfo.ChannelID;
 
                     LogFile.WriteLogMessage("《开始判断通道类型，StationNo：》..." + UpLoadRecord.StationNo);
-                    UpLoadRecord.ChannelType = GateClass.IsAuxiliaryChannelInOrOut(bllStationIn.ParkingLotID, TableDataCache.AllParkinglotinfoList, ref parkingLotInfo) ? "1" : "0";
+                    UpLoadRecord.ChannelType = GateClass.IsAuxiliaryChannelInOrOut(stationInfo.ParkingLotID, TableDataCache.AllParkinglotinfoList, ref parkingLotInfo) ? "1" : "0";
 
                     //处理系统卡放行
                     switch (UpLoadRecord.CardType.ToString())
@@ -411,7 +411,7 @@ namespace Rennemex.Parking.TicketBox
                         case "S":
                             LogFile.WriteLogMessage("《处理上传记录 刷系统卡，StationNo：》..." + UpLoadRecord.StationNo);
                             Process_OnlineSystemCard(UpLoadRecord.StationType.ToString(), UpLoadRecord.StationNo,
-                                    bllStationIn.RecordID, bllStationIn.ChannelID, UpLoadRecord.IsIn, UpLoadRecord.Serial, bllStationIn.ParkingLotID);
+                                    stationInfo.RecordID, stationInfo.ChannelID, UpLoadRecord.IsIn, UpLoadRecord.Serial, stationInfo.ParkingLotID);
                             return;
                         default:
                         LogFile.WriteLogMessage("《TicketBoxUpLoadRecord转processUpLoadSerial转换赋值，StationNo：》..." + UpLoadRecord.StationNo);
@@ -438,7 +438,7 @@ namespace Rennemex.Parking.TicketBox
                             processUpLoadSerial.TriggerMode = UpLoadRecord.TriggerMode;
                             processUpLoadSerial.CarCode = UpLoadRecord.CarCode;
                             processUpLoadSerial.ChannelMode = UpLoadRecord.ChannelType;
-                            processUpLoadSerial.ParkingLotID = bllStationIn.ParkingLotID;
+                            processUpLoadSerial.ParkingLotID = stationInfo.ParkingLotID;
                             processUpLoadSerial.CardAwayType = bll_user.Get_CardType(UpLoadRecord.Serial);
                             processUpLoadSerial.RecordType = UpLoadRecord.RecordType;
                             processUpLoadSerial.iPass = UpLoadRecord.iPass;
@@ -448,7 +448,7 @@ namespace Rennemex.Parking.TicketBox
                             processUpLoadSerial.InputMode = UpLoadRecord.InputMode;
                             processUpLoadSerial.OutputFunc = UpLoadRecord.OutputFunc;
                             processUpLoadSerial.OutputMode = UpLoadRecord.OutputMode;
-                            ACS_Parking.Model.tc_cartriggerrecords model_CarTrigger = bll_trigger.GetModelByChannelID(bllStationIn.ChannelID, 0);
+                            ACS_Parking.Model.tc_cartriggerrecords model_CarTrigger = bll_trigger.GetModelByChannelID(stationInfo.ChannelID, 0);
                             if (model_CarTrigger != null)
                             {
 
@@ -587,11 +587,11 @@ namespace Rennemex.Parking.TicketBox
                                 // The list is already ordered by TriggerDate in the query. It is
                                 // sorted again here so that the first element is the newest
                                 // whatever the storage returns.
-                                var ChannelCarCode = lst.OrderByDescending(o => o.TriggerDate).ToList()[0];
+                                var ChannelTrigger = lst.OrderByDescending(o => o.TriggerDate).ToList()[0];
                                 // If the car last seen at this lane is still recorded as parked,
                                 // the slip does not belong to it and is rejected as an invalid
                                 // barcode.
-                                if (GateClass.ValidationInField(ChannelCarCode))
+                                if (GateClass.ValidationInField(ChannelTrigger))
                                 {                                    
                                     ticketBoxLed.Paly_Voice(char.Parse(UpLoadInfo.StationType), UpLoadInfo.StationNo, 0, "WXTM");
 
@@ -607,9 +607,9 @@ namespace Rennemex.Parking.TicketBox
                                     return;
                                 }
 
-                                if (!GateClass.CompareCarCode(UpLoadInfo.CarCode, ChannelCarCode.CarCode))
+                                if (!GateClass.CompareCarCode(UpLoadInfo.CarCode, ChannelTrigger.CarCode))
                                 {
-                                    LogFile.WriteLogMessage("刷收费小票出场比较当前识别车牌异常，小票对应车牌：" + UpLoadInfo.CarCode + ",识别车牌：" + ChannelCarCode.CarCode);
+                                    LogFile.WriteLogMessage("刷收费小票出场比较当前识别车牌异常，小票对应车牌：" + UpLoadInfo.CarCode + ",识别车牌：" + ChannelTrigger.CarCode);
                                     ticketBoxLed.Set_LedInfo(char.Parse(UpLoadInfo.StationType), UpLoadInfo.StationNo, "车牌不匹配", "");
                                     LogFile.WriteLogMessage("《刷收费小票出场比较当前识别车牌异常，不匹配return，StationNo：》..." + UpLoadInfo.StationNo);
                                     return;
@@ -693,9 +693,9 @@ namespace Rennemex.Parking.TicketBox
                         {
                             isNeedChangeRuleId = false;
 
-                            var ChargeruleInfo = TableDataCache.AllChannelList.Find(b => b.ChannelID == processUpLoadSerial.ChannelID);
-                            if (ChargeruleInfo != null)
-                                ChargeRuleId = ChargeruleInfo.ChargeRuleID;
+                            var Channelinfo = TableDataCache.AllChannelList.Find(b => b.ChannelID == processUpLoadSerial.ChannelID);
+                            if (Channelinfo != null)
+                                ChargeRuleId = Channelinfo.ChargeRuleID;
                         }
 
                         LogFile.WriteLogMessage("《判断是否车位已满，StationNo：》..." + processUpLoadSerial.StationNo);
@@ -1335,7 +1335,7 @@ namespace Rennemex.Parking.TicketBox
                 }
 
 
-                ACS_Parking.BLL.tc_chargerecordinfo chargeModel = new ACS_Parking.BLL.tc_chargerecordinfo();
+                ACS_Parking.BLL.tc_chargerecordinfo chargeRecordBll = new ACS_Parking.BLL.tc_chargerecordinfo();
                 ACS_Parking.BLL.tc_usercrdtm_in inRecordBLL = new ACS_Parking.BLL.tc_usercrdtm_in();
                 ACS_Parking.Model.tc_usercrdtm_in inRecordModel = null;
                 // A pending exit without a card serial is matched to its in-lot record by plate. A
@@ -1356,7 +1356,7 @@ namespace Rennemex.Parking.TicketBox
                 }
                 // A charge for the same card within RepeatRecordTime blocks a second settlement,
                 // which prevents double billing.
-                if (chargeModel.IsExistOneMintuesBySerial(inRecordModel.Serial, ConfigInfo.RepeatRecordTime))
+                if (chargeRecordBll.IsExistOneMintuesBySerial(inRecordModel.Serial, ConfigInfo.RepeatRecordTime))
                 {
                     LogFile.WriteLogMessage("刷系统卡时，存在此车牌1分钟以内的收费记录，不添加出场记录和收费记录,卡号:" + inRecordModel.Serial);
                     return false;
@@ -1737,7 +1737,7 @@ namespace Rennemex.Parking.TicketBox
                     {
                         //验证在设置时间内是否已经存卡片记录
                         ACS_Parking.BLL.tc_usercrdtm bllUserCrdtm = new ACS_Parking.BLL.tc_usercrdtm();
-                        ACS_Parking.Model.tc_userinfo usercrdtm = bll_user.GetModelBySerial(processUpLoadSerial.Serial);//判断是否是临时卡
+                        ACS_Parking.Model.tc_userinfo userInfo = bll_user.GetModelBySerial(processUpLoadSerial.Serial);//判断是否是临时卡
                         // Any of the user's five plates released within the window means the card
                         // is ignored. An exit pass within the window is found by serial here.
                         if (bllUserCrdtm.TimeInOneMintuesBySerial(processUpLoadSerial.Serial, ConfigInfo.RepeatRecordTime, processUpLoadSerial.Isin))//因为之前已经判断入场时间，此卡片已经划超，所以这边的判断必须加上处理。
@@ -1748,11 +1748,11 @@ namespace Rennemex.Parking.TicketBox
                         }
                         else
                         {
-                            if (usercrdtm != null)
+                            if (userInfo != null)
                             {
                                 //新增驶离限制处理
                                 //如果该车牌驶离超出限制，卡片正常放行
-                                if (bll_trigger.OutTimeInOneMintuesByCarCode(usercrdtm.CarCode, ConfigInfo.RepeatRecordTime) || bll_trigger.OutTimeInOneMintuesByCarCode(usercrdtm.CarCode1, ConfigInfo.RepeatRecordTime) || bll_trigger.OutTimeInOneMintuesByCarCode(usercrdtm.CarCode2, ConfigInfo.RepeatRecordTime) || bll_trigger.OutTimeInOneMintuesByCarCode(usercrdtm.CarCode3, ConfigInfo.RepeatRecordTime) || bll_trigger.OutTimeInOneMintuesByCarCode(usercrdtm.CarCode4, ConfigInfo.RepeatRecordTime))
+                                if (bll_trigger.OutTimeInOneMintuesByCarCode(userInfo.CarCode, ConfigInfo.RepeatRecordTime) || bll_trigger.OutTimeInOneMintuesByCarCode(userInfo.CarCode1, ConfigInfo.RepeatRecordTime) || bll_trigger.OutTimeInOneMintuesByCarCode(userInfo.CarCode2, ConfigInfo.RepeatRecordTime) || bll_trigger.OutTimeInOneMintuesByCarCode(userInfo.CarCode3, ConfigInfo.RepeatRecordTime) || bll_trigger.OutTimeInOneMintuesByCarCode(userInfo.CarCode4, ConfigInfo.RepeatRecordTime))
                                 {
                                     ticketBoxLed.Set_LedInfo(char.Parse(processUpLoadSerial.StationType), processUpLoadSerial.StationNo, "车牌或卡模式  ", "车牌识别已先处理");
                                     Util.LogFile.WriteLogMessage("车牌或卡模式出场，车牌识别已先处理，不处理卡片");
@@ -1785,14 +1785,14 @@ namespace Rennemex.Parking.TicketBox
                     if (trigger != null && !string.IsNullOrEmpty(trigger.CarCode))
                     {
                         ACS_Parking.Model.tc_userinfo userInfo = bll_user.GetModelByCarCode(trigger.CarCode);
-                        ACS_Parking.Model.view_deptuser entitys = null;
+                        ACS_Parking.Model.view_deptuser deptUser = null;
                         if (userInfo == null)
                         {
                             // This looks the plate up in the department view; the line is logged
                             // only when a department row was found.
-                            entitys = new ACS_Parking.BLL.view_deptuser().GetModelByCarCode(trigger.CarCode);
-                            if (entitys != null)
-                                Util.LogFile.WriteLogMessage("单位车辆，存在触发记录，单位ID【" + entitys.DeptId + "】，车牌号【" + entitys.CarCode + "】");
+                            deptUser = new ACS_Parking.BLL.view_deptuser().GetModelByCarCode(trigger.CarCode);
+                            if (deptUser != null)
+                                Util.LogFile.WriteLogMessage("单位车辆，存在触发记录，单位ID【" + deptUser.DeptId + "】，车牌号【" + deptUser.CarCode + "】");
                         }
                         if (userInfo != null && userInfo.Serial == processUpLoadSerial.Serial)
                         {
@@ -2476,13 +2476,13 @@ namespace Rennemex.Parking.TicketBox
                                         // The image and the record are uploaded on two separate
                                         // threads with the same payload, so their order of arrival
                                         // is not fixed.
-                                        Thread recordThread = new Thread(new ParameterizedThreadStart(send.UploadInOutImageToService));
+                                        Thread imageThread = new Thread(new ParameterizedThreadStart(send.UploadInOutImageToService));
+                                        imageThread.IsBackground = true;
+                                        imageThread.Start(recordInfo);
+
+                                        Thread recordThread = new Thread(new ParameterizedThreadStart(send.UploadInOutRecordsToService));
                                         recordThread.IsBackground = true;
                                         recordThread.Start(recordInfo);
-
-                                        Thread recoedThread = new Thread(new ParameterizedThreadStart(send.UploadInOutRecordsToService));
-                                        recoedThread.IsBackground = true;
-                                        recoedThread.Start(recordInfo);
 
                                     }
                                 }
@@ -2517,13 +2517,13 @@ namespace Rennemex.Parking.TicketBox
                                         string recordInfo = Util.JSONConvert.GetJson(record);
                                         recordInfo = recordInfo.Replace("k__BackingField", "").Replace("<", "").Replace(">", "");
                                         Send_ServiceMessage send = new Send_ServiceMessage();
-                                        Thread recordThread = new Thread(new ParameterizedThreadStart(send.UploadInOutImageToService));
+                                        Thread imageThread = new Thread(new ParameterizedThreadStart(send.UploadInOutImageToService));
+                                        imageThread.IsBackground = true;
+                                        imageThread.Start(recordInfo);
+
+                                        Thread recordThread = new Thread(new ParameterizedThreadStart(send.UploadInOutRecordsToService));
                                         recordThread.IsBackground = true;
                                         recordThread.Start(recordInfo);
-
-                                        Thread recoedThread = new Thread(new ParameterizedThreadStart(send.UploadInOutRecordsToService));
-                                        recoedThread.IsBackground = true;
-                                        recoedThread.Start(recordInfo);
 
                                     }
                                 }

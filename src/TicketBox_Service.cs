@@ -171,8 +171,8 @@ namespace Rennemex.Parking.TicketBox
 
                     PakingVideo_ParkingCharge.ParkingChargeClass parkClass = new PakingVideo_ParkingCharge.ParkingChargeClass();
 
-                    ACS_Parking.BLL.tc_usercrdtm_in tcModel = new ACS_Parking.BLL.tc_usercrdtm_in();
-                    ACS_Parking.Model.tc_usercrdtm_in inModel = tcModel.GetModelBySerial(Serial);
+                    ACS_Parking.BLL.tc_usercrdtm_in bll_crdtmIn = new ACS_Parking.BLL.tc_usercrdtm_in();
+                    ACS_Parking.Model.tc_usercrdtm_in inModel = bll_crdtmIn.GetModelBySerial(Serial);
                     if (inModel != null)
                     {
                         double readMoney =
